@@ -2,8 +2,8 @@ using UnityEngine;
 
 public class PlayerSound : MonoBehaviour {
 
-	private AudioSource asrc;
-	private AudioSource asrc2;
+	private AudioSource rollingSound;
+	private AudioSource impactSound;
 	private float deltaCollisionTime;
 	/// <summary>
 	/// коэффициент модификации высоты звука
@@ -17,8 +17,8 @@ public class PlayerSound : MonoBehaviour {
 	{
 		// Expects rolling, impact and music sources in this order.
 		AudioSource[] src = GetComponents<AudioSource>();
-		asrc = src[0];
-		asrc2 = src[1];
+		rollingSound = src[0];
+		impactSound = src[1];
 		AudioSource music = src[2];
 		music.PlayDelayed(1);
 	}
@@ -26,7 +26,7 @@ public class PlayerSound : MonoBehaviour {
 	void Update ()
 	{
 		// Positive when slowing: 8 to 5 gives 3, played as an impact at volume 0.3.
-		float magnitude = prevMagnitude - rigidbody.velocity.magnitude;
+		float speedDrop = prevMagnitude - rigidbody.velocity.magnitude;
 		prevMagnitude = rigidbody.velocity.magnitude;
 		if (collisionExit) {
 			deltaCollisionTime++;
@@ -35,21 +35,21 @@ public class PlayerSound : MonoBehaviour {
 		if (deltaCollisionTime > 10) {
 			canPlay = false;
 		}
-		if (magnitude > 1 && canPlay && !asrc2.isPlaying) {
-			asrc2.volume = magnitude * 0.1f;
-			asrc2.Play();
+		if (speedDrop > 1 && canPlay && !impactSound.isPlaying) {
+			impactSound.volume = speedDrop * 0.1f;
+			impactSound.Play();
 		}
 		if (rigidbody.velocity.magnitude > 0.1 && canPlay) {
-			asrc.volume = 1;
+			rollingSound.volume = 1;
 			// Pitch follows speed up to 1: at 0.3 with coef 2 it is 0.6.
 			float sPitch = rigidbody.velocity.magnitude * coef;
 			if (sPitch < 1) {
-				asrc.pitch = sPitch;
+				rollingSound.pitch = sPitch;
 			} else {
-				asrc.pitch = 1;
+				rollingSound.pitch = 1;
 			}
 		} else {
-			asrc.volume = 0;
+			rollingSound.volume = 0;
 		}
 	}
 
