@@ -154,8 +154,8 @@ public class PlayerControl : MonoBehaviour
 				// Boosts a push against the current motion. The gap between unit velocity and unit
 				// push runs from 0 to 2 and is floored at 1: opposite gives 2, perpendicular about
 				// 1.41, same way or at rest 1.
-				Vector3 magnitude = rigidbody.velocity.normalized - new Vector3 (forceDirection.x, 0, forceDirection.z).normalized;
-				float velocityToSpeed = magnitude.magnitude > 1 ? magnitude.magnitude : 1; 
+				Vector3 gap = rigidbody.velocity.normalized - new Vector3 (forceDirection.x, 0, forceDirection.z).normalized;
+				float velocityToSpeed = gap.magnitude > 1 ? gap.magnitude : 1; 
 				rigidbody.AddForce (new Vector3 (forceDirection.x, 0, forceDirection.z) * velocityToSpeed * speed * Time.deltaTime);
 				tiltControl = true;
 			}
@@ -177,23 +177,23 @@ public class PlayerControl : MonoBehaviour
 				hAxis = -1;
 			}
 			if (buttonUp.Pressed) {
-				Vector3 magnitude = rigidbody.velocity.normalized - new Vector3 (cameraPivot.forward.x, 0, cameraPivot.forward.z).normalized;
-				float velocityToSpeed = magnitude.magnitude > 1 ? magnitude.magnitude : 1; 
+				Vector3 gap = rigidbody.velocity.normalized - new Vector3 (cameraPivot.forward.x, 0, cameraPivot.forward.z).normalized;
+				float velocityToSpeed = gap.magnitude > 1 ? gap.magnitude : 1; 
 				rigidbody.AddForce(new Vector3 (cameraPivot.forward.x, 0, cameraPivot.forward.z) * velocityToSpeed * vAxis * speed * Time.deltaTime);
 			}
 			if (buttonLeft.Pressed) {
-				Vector3 magnitude = rigidbody.velocity.normalized + new Vector3 (cameraPivot.right.x, 0, cameraPivot.right.z).normalized;
-				float velocityToSpeed = magnitude.magnitude > 1 ? magnitude.magnitude : 1; 
+				Vector3 gap = rigidbody.velocity.normalized + new Vector3 (cameraPivot.right.x, 0, cameraPivot.right.z).normalized;
+				float velocityToSpeed = gap.magnitude > 1 ? gap.magnitude : 1; 
 				rigidbody.AddForce(new Vector3 (cameraPivot.right.x, 0, cameraPivot.right.z) * velocityToSpeed * speed * hAxis * Time.deltaTime);
 			}
 			if (buttonRight.Pressed) {
-				Vector3 magnitude = rigidbody.velocity.normalized - new Vector3 (cameraPivot.right.x, 0, cameraPivot.right.z).normalized;
-				float velocityToSpeed = magnitude.magnitude > 1 ? magnitude.magnitude : 1; 
+				Vector3 gap = rigidbody.velocity.normalized - new Vector3 (cameraPivot.right.x, 0, cameraPivot.right.z).normalized;
+				float velocityToSpeed = gap.magnitude > 1 ? gap.magnitude : 1; 
 				rigidbody.AddForce(new Vector3 (cameraPivot.right.x, 0, cameraPivot.right.z) * velocityToSpeed * speed * hAxis * Time.deltaTime);
 			}
 			if (buttonDown.Pressed) {
-				Vector3 magnitude = rigidbody.velocity.normalized + new Vector3 (cameraPivot.forward.x, 0, cameraPivot.forward.z).normalized;
-				float velocityToSpeed = magnitude.magnitude > 1 ? magnitude.magnitude : 1; 
+				Vector3 gap = rigidbody.velocity.normalized + new Vector3 (cameraPivot.forward.x, 0, cameraPivot.forward.z).normalized;
+				float velocityToSpeed = gap.magnitude > 1 ? gap.magnitude : 1; 
 				rigidbody.AddForce(new Vector3 (cameraPivot.forward.x, 0, cameraPivot.forward.z)* velocityToSpeed * speed * vAxis * Time.deltaTime);
 			}
 		}
@@ -215,25 +215,25 @@ public class PlayerControl : MonoBehaviour
 			}
 		} else {
 			if (Input.GetKey (KeyCode.W)) {
-				Vector3 magnitude = rigidbody.velocity.normalized - new Vector3 (cameraPivot.forward.x, 0, cameraPivot.forward.z).normalized;
-				float velocityToSpeed = magnitude.magnitude > 1 ? magnitude.magnitude : 1; 
+				Vector3 gap = rigidbody.velocity.normalized - new Vector3 (cameraPivot.forward.x, 0, cameraPivot.forward.z).normalized;
+				float velocityToSpeed = gap.magnitude > 1 ? gap.magnitude : 1; 
 				rigidbody.AddForce(new Vector3 (cameraPivot.forward.x, 0, cameraPivot.forward.z) * velocityToSpeed * speed * Time.deltaTime);
 			}
 			if (Input.GetKey (KeyCode.A)) {
 				// A pushes along -right, so velocity plus right is its gap from the push; S
 				// likewise adds forward.
-				Vector3 magnitude = rigidbody.velocity.normalized + new Vector3 (cameraPivot.right.x, 0, cameraPivot.right.z).normalized;
-				float velocityToSpeed = magnitude.magnitude > 1 ? magnitude.magnitude : 1; 
+				Vector3 gap = rigidbody.velocity.normalized + new Vector3 (cameraPivot.right.x, 0, cameraPivot.right.z).normalized;
+				float velocityToSpeed = gap.magnitude > 1 ? gap.magnitude : 1; 
 				rigidbody.AddForce(-new Vector3 (cameraPivot.right.x, 0, cameraPivot.right.z) * velocityToSpeed * speed * Time.deltaTime);
 			}
 			if (Input.GetKey (KeyCode.D)) {
-				Vector3 magnitude = rigidbody.velocity.normalized - new Vector3 (cameraPivot.right.x, 0, cameraPivot.right.z).normalized;
-				float velocityToSpeed = magnitude.magnitude > 1 ? magnitude.magnitude : 1; 
+				Vector3 gap = rigidbody.velocity.normalized - new Vector3 (cameraPivot.right.x, 0, cameraPivot.right.z).normalized;
+				float velocityToSpeed = gap.magnitude > 1 ? gap.magnitude : 1; 
 				rigidbody.AddForce(new Vector3 (cameraPivot.right.x, 0, cameraPivot.right.z) * velocityToSpeed * speed * Time.deltaTime);
 			}
 			if (Input.GetKey (KeyCode.S)) {
-				Vector3 magnitude = rigidbody.velocity.normalized + new Vector3 (cameraPivot.forward.x, 0, cameraPivot.forward.z).normalized;
-				float velocityToSpeed = magnitude.magnitude > 1 ? magnitude.magnitude : 1; 
+				Vector3 gap = rigidbody.velocity.normalized + new Vector3 (cameraPivot.forward.x, 0, cameraPivot.forward.z).normalized;
+				float velocityToSpeed = gap.magnitude > 1 ? gap.magnitude : 1; 
 				rigidbody.AddForce(-new Vector3 (cameraPivot.forward.x, 0, cameraPivot.forward.z)* velocityToSpeed * speed * Time.deltaTime);
 			}
 		}
